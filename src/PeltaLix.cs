@@ -1,9 +1,5 @@
 using System;
-using System.Windows;
-using System.Windows.Media.Animation;
 using System.IO;
-using System.Xml.XPath;
-using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
