@@ -19,7 +19,7 @@ namespace PeltaLix.Engine
 
         public static void Clean()
         {
-            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, View))
+            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Hive, View))
             {
                 // Removes the root and every component flag under it; throws if the root key does
                 // not exist.
@@ -29,7 +29,7 @@ namespace PeltaLix.Engine
 
         public static bool Load(string value)
         {
-            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, View))
+            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Hive, View))
             {
                 using (var key = hklm.OpenSubKey(SystemInfoRoot))
                 {
@@ -51,7 +51,7 @@ namespace PeltaLix.Engine
 
         public static bool LoadComponentFlag(int id)
         {
-            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, View))
+            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Hive, View))
             {
                 // Builds the per-component path, for example id 7 gives
                 // "...SystemInfo\Components\7"; the root already ends in a backslash, so no
@@ -63,7 +63,7 @@ namespace PeltaLix.Engine
                     {
                         // An existing component key without an "Enabled" value counts as enabled;
                         // the cast assumes a DWORD value and throws if the value has another type.
-                        return ((int)key.GetValue(Enabled, (int)1)) > 0;
+                        return ((int)key.GetValue(Enabled, 1)) > 0;
                     }
                 }
             }
@@ -103,9 +103,9 @@ namespace PeltaLix.Engine
         /// any missing parent keys; writing to the local machine hive needs administrative rights,
         /// or the open or create call throws.
         /// </summary>
-        private static void Save(string name, object value, Microsoft.Win32.RegistryValueKind kind, string path = @"SOFTWARE\Minotec\Minotec SystemInfo\")
+        private static void Save(string name, object value, Microsoft.Win32.RegistryValueKind kind, string path = SystemInfoRoot)
         {
-            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, View))
+            using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Hive, View))
             {
                 using (var key = hklm.OpenSubKey(path, true))
                 {
