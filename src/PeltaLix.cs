@@ -27,7 +27,7 @@ namespace PeltaLix.Engine
             }
         }
 
-        public static bool Load(string value)
+        public static bool Load(string name)
         {
             using (var hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Hive, View))
             {
@@ -35,7 +35,7 @@ namespace PeltaLix.Engine
                 {
                     if (key != null)
                     {
-                        var obj = key.GetValue(value);
+                        var obj = key.GetValue(name);
                         if (obj != null)
                         {
                             // Convert.ToBoolean treats any nonzero DWORD as true; a value stored
@@ -56,8 +56,8 @@ namespace PeltaLix.Engine
                 // Builds the per-component path, for example id 7 gives
                 // "...SystemInfo\Components\7"; the root already ends in a backslash, so no
                 // separator is doubled.
-                var p = Path.Combine(SystemInfoRoot, "Components", id.ToString());
-                using (var key = hklm.OpenSubKey(p))
+                var path = Path.Combine(SystemInfoRoot, "Components", id.ToString());
+                using (var key = hklm.OpenSubKey(path))
                 {
                     if (key != null)
                     {
@@ -93,9 +93,9 @@ namespace PeltaLix.Engine
         {
             // Must produce the same path that LoadComponentFlag reads, or saved flags would never
             // be found.
-            var p = Path.Combine(SystemInfoRoot, "Components", id.ToString());
+            var path = Path.Combine(SystemInfoRoot, "Components", id.ToString());
 
-            Save(Enabled, enabled, Microsoft.Win32.RegistryValueKind.DWord, p);
+            Save(Enabled, enabled, Microsoft.Win32.RegistryValueKind.DWord, path);
         }
 
         /// <summary>
